@@ -1,0 +1,6 @@
+namespace CytaVia
+{
+    public class DataConfig
+    {
+    }
+}

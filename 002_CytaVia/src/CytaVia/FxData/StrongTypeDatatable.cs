@@ -1,0 +1,8 @@
+using System.Data.SqlClient;
+
+namespace CytaVia.FxData
+{
+    class StrongTypeDatatable
+    {
+    }
+}
