@@ -47,5 +47,12 @@ namespace CytaVia.Algorithms
             result.AddRange(target.SafeToArray());
             return result;
         }
+
+        public static T[] SafeToArray<T>(this IEnumerable<T> list)
+        {
+            if (list == null)
+                return new T[0];
+            return new List<T>(list).ToArray();
+        }
     }
 }
