@@ -54,18 +54,37 @@ namespace CytaVia
             mType = type;
         }
 
+        /// <summary>
+        /// The objects are rebuilt when the binds changed or nothing is cached yet.
+        /// </summary>
         public object[] GetObjects()
         {
-            if (!mIsDirty)
+            if (mIsDirty || mCache == null)
                 mCache = BuildObjectList();
 
             return mCache;
         }
 
+        /// <summary>
+        /// One object of the type per row, each bound property set from its column; a DBNull
+        /// leaves the property unset.
+        /// </summary>
         private object[] BuildObjectList()
         {
+            object[] result = new object[mSourceTable.Rows.Count];
+            for (int i = 0; i < result.Length; i++)
+            {
+                DataRow row = mSourceTable.Rows[i];
+                result[i] = Activator.CreateInstance(mType);
+                foreach (BindStruct bind in mBindList)
+                {
+                    if (!row.IsNull(bind.SourceColumnName))
+                        mType.GetProperty(bind.TargetPropertyName).SetValue(result[i], row[bind.SourceColumnName], null);
+                }
+            }
+
             mIsDirty = false;
-            return null;
+            return result;
         }
 
         /// <summary>

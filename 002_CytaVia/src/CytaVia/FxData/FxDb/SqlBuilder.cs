@@ -365,7 +365,7 @@ namespace CytaVia.FxData.FxDb
         {
             using (DataView dv = new DataView(m_Source))
             {
-                dv.RowStateFilter = DataViewRowState.ModifiedCurrent | DataViewRowState.ModifiedOriginal;
+                dv.RowStateFilter = DataViewRowState.ModifiedCurrent;
                 dv.RowFilter = strfilter;
                 if (dv.Count <= 0)
                 {
