@@ -20,3 +20,6 @@ trap 'kill $server 2>/dev/null' EXIT
 until grep -q listening .run/sqlserver.log; do sleep 0.2; kill -0 $server; done
 sed -i "s/127\.0\.0\.1,[0-9]*/127.0.0.1,$port/" 002_CytaViaTest/bin/Debug/net48/CytaVia.Test.dll.config
 dotnet test --no-build 002_CytaViaTest/CytaViaTest.csproj -- RunConfiguration.DisableAppDomain=true
+
+# The WinForms tests need a display.
+xvfb-run -a dotnet test --no-build 003_CytaViaControlsTest/CytaViaControlsTest.csproj -- RunConfiguration.DisableAppDomain=true

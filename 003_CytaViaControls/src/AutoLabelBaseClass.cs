@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -38,11 +37,12 @@ namespace CytaVia.Controls
             if (parent == null || string.IsNullOrEmpty(mLabel))
                 return;
 
+            // The label fills the room the layout leaves left of the control.
             mLabelControl = new Label();
-            mLabelControl.AutoSize = true;
             mLabelControl.Text = mLabel;
+            mLabelControl.TextAlign = ContentAlignment.MiddleRight;
+            mLabelControl.Bounds = new Rectangle(0, control.Top, control.Left, control.Height);
             parent.Controls.Add(mLabelControl);
-            mLabelControl.Location = new Point(Math.Max(0, control.Left - mLabelControl.PreferredWidth), control.Top + 3);
         }
     }
 }

@@ -66,7 +66,21 @@ namespace CytaVia.Controls
         protected override void OnBindingContextChanged(EventArgs e)
         {
             base.OnBindingContextChanged(e);
+            ApplyColumnSetting();
+        }
 
+        /// <summary>
+        /// Under Mono the grid makes its columns anew after each binding, so the layout and titles
+        /// are applied again once a binding completes.
+        /// </summary>
+        protected override void OnDataBindingComplete(DataGridViewBindingCompleteEventArgs e)
+        {
+            base.OnDataBindingComplete(e);
+            ApplyColumnSetting();
+        }
+
+        private void ApplyColumnSetting()
+        {
             try
             {
                 // Set before populating so the width changes made by PopulateGridColumn are not

@@ -76,7 +76,8 @@ namespace CytaVia.Controls {
         #region 事件处理方法
         /// <summary>
         /// Headers are mapped before the saved layout is applied, and both run only once the grid
-        /// has columns. The saved width, order and visibility are applied last.
+        /// has columns. The saved width, order and visibility are applied last. It runs after each
+        /// data binding too, since under Mono the grid makes its columns anew then.
         /// </summary>
         private void mDataGridView_BindingContextChanged(object sender, EventArgs e) {
             MapHeaderText();
@@ -266,7 +267,7 @@ namespace CytaVia.Controls {
             this.mMainLayout = new System.Windows.Forms.TableLayoutPanel();
             this.mTopPanel = new System.Windows.Forms.Panel();
             this.mQueryTextBox = new CytaVia.Controls.TextLabelBox();
-            this.mDataGridView = new CytaVia.Controls.CustomGridView("");
+            this.mDataGridView = new CytaVia.Controls.CustomGridView("DataPopForm");
             this.mMainLayout.SuspendLayout();
             this.mTopPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.mDataGridView)).BeginInit();
@@ -348,6 +349,10 @@ namespace CytaVia.Controls {
             this.mDataGridView.RowTemplate.Height = 23;
             this.mDataGridView.Size = new System.Drawing.Size(432, 250);
             this.mDataGridView.TabIndex = 1;
+            this.mDataGridView.BindingContextChanged += new System.EventHandler(this.mDataGridView_BindingContextChanged);
+            this.mDataGridView.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.mDataGridView_BindingContextChanged);
+            this.mDataGridView.ColumnWidthChanged += new System.Windows.Forms.DataGridViewColumnEventHandler(this.mDataGridView_ColumnWidthChanged);
+            this.mDataGridView.ColumnHeaderCellChanged += new System.Windows.Forms.DataGridViewColumnEventHandler(this.mDataGridView_ColumnHeaderCellChanged);
             // 
             // DataPopForm
             // 
