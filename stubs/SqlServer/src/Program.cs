@@ -705,26 +705,26 @@ sealed class Session
                     mWriter.Write((uint)Math.Min(Math.Round(time.TimeOfDay.TotalMilliseconds * 0.3), 25919999));
                     break;
                 default:
-                    byte[] bytes = isNull ? null : Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
-                    if (c.Size >= 0)
+                    if (isNull)
                     {
-                        mWriter.Write((ushort)(isNull ? 0xFFFF : bytes.Length));
-                    }
-                    else if (isNull)
-                    {
-                        mWriter.Write(ulong.MaxValue);
+                        if (c.Size >= 0) mWriter.Write((ushort)0xFFFF); else mWriter.Write(ulong.MaxValue);
                         break;
                     }
-                    else
+                    byte[] bytes = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+                    if (c.Size >= 0)
                     {
-                        mWriter.Write((ulong)bytes.Length);
-                        if (bytes.Length > 0)
-                            mWriter.Write(bytes.Length);
-                    }
-                    if (!isNull)
+                        mWriter.Write((ushort)bytes.Length);
                         mWriter.Write(bytes);
-                    if (c.Size < 0)
-                        mWriter.Write(0);
+                        break;
+                    }
+                    // nvarchar(max): the whole length, the text as one chunk, then an empty chunk.
+                    mWriter.Write((ulong)bytes.Length);
+                    if (bytes.Length > 0)
+                    {
+                        mWriter.Write(bytes.Length);
+                        mWriter.Write(bytes);
+                    }
+                    mWriter.Write(0);
                     break;
             }
         }
