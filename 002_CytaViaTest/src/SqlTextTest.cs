@@ -105,6 +105,12 @@ namespace CytaVia.Test
 
             source.Rows[0].RejectChanges();
             Assert.AreEqual(0, builder.CreateDeleteSql().Length);
+
+            source.Rows[2]["Name"] = "D3";
+            source.Rows[2].Delete();
+            CollectionAssert.AreEqual(new[] { "Delete Emp Where ID=4 " }, builder.CreateDeleteSql());
+            source.RejectChanges();
+            Assert.AreEqual(0, builder.CreateDeleteSql().Length);
         }
 
         [TestMethod]

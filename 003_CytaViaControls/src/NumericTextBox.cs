@@ -33,5 +33,13 @@ namespace CytaVia.Controls
             base.OnEnter(e);
             this.Select(0, Text.Length);
         }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            // Mono may leave typed text unparsed, so Value is read from it before Enter's handlers run.
+            if (e.KeyCode == Keys.Return)
+                ValidateEditText();
+            base.OnKeyDown(e);
+        }
     }
 }

@@ -31,6 +31,16 @@ namespace CytaVia.Controls
             get { return mSorted; }
         }
 
+        protected override ListSortDirection SortDirectionCore
+        {
+            get { return mSortDirection; }
+        }
+
+        protected override PropertyDescriptor SortPropertyCore
+        {
+            get { return mSortProperty; }
+        }
+
         protected override void ApplySortCore(PropertyDescriptor prop, ListSortDirection direction)
         {
             mSortDirection = direction;

@@ -84,14 +84,14 @@ namespace CytaVia.Controls.Test
                 PressEnter(code);
                 Assert.AreEqual(1, row.Value);
 
-                row.Value = 2;
+                row.Text = "2";
                 PressEnter(row);
                 Assert.AreEqual("apricot", list.Selected["Name"]);
                 object fruit = new Fruit();
                 Assert.IsTrue(list.GetSelectedSfxm(ref fruit));
                 Assert.AreEqual(2, ((Fruit)fruit).ID);
 
-                row.Value = 0;
+                row.Text = "0";
                 PressEnter(row);
                 CollectionAssert.AreEqual(new[] { true, false }, leaves);
 
@@ -154,9 +154,12 @@ namespace CytaVia.Controls.Test
 
             binding.ApplySort(name, ListSortDirection.Descending);
             CollectionAssert.AreEqual(new[] { b, a, none }, list);
+            Assert.AreEqual(ListSortDirection.Descending, binding.SortDirection);
+            Assert.AreEqual(name, binding.SortProperty);
 
             binding.RemoveSort();
             CollectionAssert.AreEqual(new[] { b, none, a }, list);
+            Assert.IsNull(binding.SortProperty);
             Assert.IsTrue(binding.AllowNew);
         }
 

@@ -78,6 +78,7 @@ namespace CytaVia.FxData.FxDb
                     if (e.Row == l.SourceRow)
                     {                        
                         m_Del.ImportRow(l.BakRow);
+                        m_arDel.Add(new RLink(e.Row, m_Del.Rows[m_Del.Rows.Count - 1]));
                         m_arEdit.Remove(l);
                         m_Edit.Rows.Remove(l.BakRow);
                         return;
