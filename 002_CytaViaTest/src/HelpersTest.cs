@@ -15,9 +15,8 @@ namespace CytaVia.Test
         [TestMethod]
         public void CompareCode_OrdersOnEachKeyInTurn()
         {
-            CompareCode<KeyValuePair<string, int>> compare = new CompareCode<KeyValuePair<string, int>>()
-                .Add(p => p.Key)
-                .Add(p => p.Value);
+            CompareCode<KeyValuePair<string, int>> compare = new CompareCode<KeyValuePair<string, int>>();
+            compare.Add(p => p.Key).Add(p => p.Value);
             List<KeyValuePair<string, int>> list = new List<KeyValuePair<string, int>>
             {
                 new KeyValuePair<string, int>("b", 1),
@@ -47,7 +46,7 @@ namespace CytaVia.Test
         {
             Assert.AreEqual("name", CommonHelper.LowerFirstLetter("Name"));
             Assert.AreEqual("Name", CommonHelper.UpperFirstLetter("name"));
-            Assert.AreEqual("int", CommonHelper.ConvertToCSharpTypeString("Int16"));
+            Assert.AreEqual("short", CommonHelper.ConvertToCSharpTypeString("Int16"));
             Assert.AreEqual("long", CommonHelper.ConvertToCSharpTypeString("Int64"));
             Assert.AreEqual("bool", CommonHelper.ConvertToCSharpTypeString("Boolean"));
             Assert.AreEqual("Guid", CommonHelper.ConvertToCSharpTypeString("Guid"));

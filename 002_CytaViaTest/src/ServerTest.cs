@@ -143,7 +143,7 @@ namespace CytaVia.Test
             Assert.IsFalse(write.Modify("UPDATE Note SET Text = 'none' WHERE ID = 99"));
             Assert.IsTrue(write.Modify("INSERT INTO Note (ID, Text) VALUES (2, 'two')"));
             Assert.IsFalse(write.EndTrans());
-            Assert.AreEqual(2, Scalar("SELECT count(*) FROM Note"));
+            Assert.AreEqual(1, Scalar("SELECT count(*) FROM Note"));
 
             Assert.ThrowsExactly<Exception>(() => SqlDbConFactory.Instance().GetConWrite().Modify("DELETE FROM Note"));
         }
@@ -207,6 +207,19 @@ namespace CytaVia.Test
 
             Assert.AreEqual(DataRowState.Added, tags.Rows[0].RowState);
             Assert.AreEqual(1, Scalar("SELECT count(*) FROM Tag"));
+
+            // A row deleted and added again under the same key is saved.
+            tags.AcceptChanges();
+            tags.Rows[0].Delete();
+            tags.Rows.Add(1, "b");
+            using (SqlConnection con = new SqlConnection(ConnectionString))
+            {
+                con.Open();
+                SqlTransManagerForSingleTable manager = new SqlTransManagerForSingleTable(con);
+                manager.AddTable(tags);
+                Assert.IsTrue(manager.Execute());
+            }
+            Assert.AreEqual("b", Scalar("SELECT Name FROM Tag"));
         }
 
         #region DBContext
@@ -289,6 +302,7 @@ namespace CytaVia.Test
 
                 context.BeginTrans();
                 context.CreateOperation<MemberOperation>().Add(3, "Cat");
+                Assert.AreEqual(2, context.CreateReader<MemberReader>().All().Count);
                 context.Rollback();
                 Assert.AreEqual(1, context.CreateReader<MemberReader>().All().Count);
             }

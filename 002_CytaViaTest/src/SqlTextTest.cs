@@ -167,6 +167,10 @@ namespace CytaVia.Test
             Assert.AreEqual("'it''s'", DataColumnConfig.ParseValueToString(row, table.Columns["S"]));
             Assert.AreEqual("42", DataColumnConfig.ParseValueToString(row, table.Columns["N"]));
             Assert.AreEqual("'2020/1/2 13:04:05'", DataColumnConfig.ParseValueToString(row, table.Columns["D"]));
+
+            DataRow empty = table.Rows.Add(null, null, null);
+            Assert.AreEqual("NULL", DataColumnConfig.ParseValueToString(empty, table.Columns["S"]));
+            Assert.AreEqual("NULL", DataColumnConfig.ParseValueToString(empty, table.Columns["N"]));
         }
     }
 }

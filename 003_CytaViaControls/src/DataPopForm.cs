@@ -213,11 +213,17 @@ namespace CytaVia.Controls {
                 if (mIsFilterKeyString)
                     filterString = string.Format("{0} like '{1}%'", filterKeyName, EscapeLikeValue(criteria));
                 else
-                    filterString = string.Format("{0} = {1}", filterKeyName, criteria);
+                    // Quoted, the text is one value that the view converts to the key's type.
+                    filterString = string.Format("{0} = '{1}'", filterKeyName, criteria.Replace("'", "''"));
             } else
                 filterString = string.Empty;
 
-            dataSource.RowFilter = filterString;
+            try {
+                dataSource.RowFilter = filterString;
+            } catch (EvaluateException) {
+                // Text that the key's type cannot hold matches no row.
+                dataSource.RowFilter = "false";
+            }
             // Shows only current row versions, so rows deleted in the table stay hidden.
             dataSource.RowStateFilter = DataViewRowState.CurrentRows;
         }

@@ -43,9 +43,9 @@ namespace CytaVia.Controls
             }
             else if (yValue is IComparable)
             {
-                // Here the comparison is made from y's side, so the sign is the reverse of the
+                // Here the comparison is made from y's side, so its sign is turned to match the
                 // other branches.
-                retValue = ((IComparable)yValue).CompareTo(xValue);
+                retValue = -((IComparable)yValue).CompareTo(xValue);
             }
             else if (!xValue.Equals(yValue))
             {

@@ -92,6 +92,9 @@ namespace CytaVia.Controls.Test
                 Find<Button>(form, "mQueryButton").PerformClick();
                 Assert.AreEqual(1, grid.Rows.Count);
                 Assert.AreEqual("banana", grid.Rows[0].Cells["Name"].Value);
+                Find<TextBox>(form, "mQueryTextBox").Text = "apple";
+                Find<Button>(form, "mQueryButton").PerformClick();
+                Assert.AreEqual(0, grid.Rows.Count);
 
                 Find<Button>(form, "mCancelButton").PerformClick();
                 Assert.AreEqual(DialogResult.Cancel, form.DialogResult);

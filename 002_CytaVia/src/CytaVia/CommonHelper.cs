@@ -21,7 +21,7 @@ namespace CytaVia
                 case "String":
                     return "string";
                 case "Int16":
-                    return "int";
+                    return "short";
                 case "Int32":
                     return "int";
                 case "Int64":

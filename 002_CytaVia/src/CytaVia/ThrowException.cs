@@ -11,7 +11,7 @@ namespace CytaVia
                 throw new Exception("string value is empty or null.");
         }
 
-        [Conditional("Debug")]
+        [Conditional("DEBUG")]
         public static void ConditionalCheckString(string str)
         {
             CheckString(str);
@@ -23,7 +23,7 @@ namespace CytaVia
                 throw new NullReferenceException();
         }
 
-        [Conditional("Debug")]
+        [Conditional("DEBUG")]
         public static void ConditionalCheckNull(object obj)
         {
             CheckNull(obj);

@@ -37,7 +37,7 @@ namespace CytaVia.Algorithms
                     (n1, n2) => Comparer<T1>.Default.Compare(selector(n1), selector(n2))
                 );
 
-            return new CompareCode<T>(this);
+            return this;
         }
 
         public int Compare(T value1, T value2)

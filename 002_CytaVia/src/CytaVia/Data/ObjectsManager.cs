@@ -89,24 +89,33 @@ namespace CytaVia.Data
                 Environment.GetFolderPath( Environment.SpecialFolder.InternetCache),
                 Guid.NewGuid().ToString());
 
-            using (FileStream fsW = new FileStream(tmpFileName, FileMode.Create))
-            using (FileStream fsR = new FileStream(mFileName, FileMode.Open))
-            using (XmlTextReader xmlR = new XmlTextReader(new StreamReader(fsR)))
-            using (XmlTextWriter xmlW = new XmlTextWriter(new StreamWriter(fsW)))
+            try
             {
-                xmlR.XmlResolver = null;
+                using (FileStream fsW = new FileStream(tmpFileName, FileMode.Create))
+                using (FileStream fsR = new FileStream(mFileName, FileMode.Open))
+                using (XmlTextReader xmlR = new XmlTextReader(new StreamReader(fsR)))
+                using (XmlTextWriter xmlW = new XmlTextWriter(new StreamWriter(fsW)))
+                {
+                    xmlR.XmlResolver = null;
 
-                xmlW.Formatting = System.Xml.Formatting.Indented;
-                xmlW.Indentation = 4;
+                    xmlW.Formatting = System.Xml.Formatting.Indented;
+                    xmlW.Indentation = 4;
 
-                xmlW.WriteStartElement(RootName);
-                WriteObject(xmlW, obj, ObjectID); // write the incoming object;
+                    xmlW.WriteStartElement(RootName);
+                    WriteObject(xmlW, obj, ObjectID); // write the incoming object;
 
-                objIdTmpCache.Add(ObjectID);
-                WriteOtherPart(ObjectID, xmlR, xmlW, objIdTmpCache); // write other part;
-                
-                xmlW.WriteEndElement();
-                xmlW.Flush();
+                    objIdTmpCache.Add(ObjectID);
+                    WriteOtherPart(ObjectID, xmlR, xmlW, objIdTmpCache); // write other part;
+                    
+                    xmlW.WriteEndElement();
+                    xmlW.Flush();
+                }
+            }
+            catch
+            {
+                // a failed write leaves no temporary file behind;
+                File.Delete(tmpFileName);
+                throw;
             }
 
             // after the temporary file is created sucessfully,

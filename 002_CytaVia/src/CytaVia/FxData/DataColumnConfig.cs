@@ -9,6 +9,8 @@ namespace CytaVia.FxData
     {
         public static string ParseValueToString(DataRow r, DataColumn col)
         {
+            if (r.IsNull(col.ColumnName))
+                return "NULL";
             if (col.DataType.Equals(typeof(String)))
             {
                 StringBuilder sb = new StringBuilder();
@@ -21,7 +23,7 @@ namespace CytaVia.FxData
             {
                 CultureInfo ci = new CultureInfo("zh-CN");
                 DateTimeFormatInfo dtfi = ci.DateTimeFormat;
-                dtfi.LongDatePattern = "yyyy-MM-dd hh:mm:ss";
+                dtfi.LongDatePattern = "yyyy-MM-dd HH:mm:ss";
                 StringBuilder sb = new StringBuilder();
                 sb.Append("'");
                 sb.Append(Convert.ToString(r[col.ColumnName], dtfi));

@@ -108,11 +108,12 @@ namespace DAL.Common
         /// <returns></returns>
         public T CreateReader<T>() where T : IDBContextItem
         {
-            // T needs a public parameterless constructor. Readers receive only the connection,
-            // never the transaction.
+            // T needs a public parameterless constructor. Readers read inside the pending
+            // transaction, if any.
             T w = Activator.CreateInstance<T>();
 
             w.Connection = mConn;
+            w.Transaction = mTrans;
             return w;
         }
 

@@ -17,26 +17,30 @@ namespace CytaVia.Data.Command
 
         protected int ExecuteNonQuery(SqlTransaction trans, string sqlCmd, SqlParameter[] parameters)
         {
-            SqlCommand cmd = mConn.CreateCommand();
-            cmd.Transaction = trans;
-            cmd.CommandType = CommandType.Text;
-            cmd.CommandText = sqlCmd;
-            cmd.Parameters.AddRange(parameters);
-            return cmd.ExecuteNonQuery();
+            using (SqlCommand cmd = mConn.CreateCommand())
+            {
+                cmd.Transaction = trans;
+                cmd.CommandType = CommandType.Text;
+                cmd.CommandText = sqlCmd;
+                cmd.Parameters.AddRange(parameters);
+                return cmd.ExecuteNonQuery();
+            }
         }
 
         protected DataTable ExecuteAndGetDataTable(Query query)
         {
-            SqlCommand cmd = mConn.CreateCommand();
-            cmd.CommandType = CommandType.Text;
-            cmd.CommandText = query.CommandText;
-            cmd.Parameters.AddRange(query.Params);
+            using (SqlCommand cmd = mConn.CreateCommand())
+            {
+                cmd.CommandType = CommandType.Text;
+                cmd.CommandText = query.CommandText;
+                cmd.Parameters.AddRange(query.Params);
 
-            DataTable tb = new DataTable();
-            SqlDataAdapter sqlAdapter = new SqlDataAdapter(cmd);
-            sqlAdapter.Fill(tb);
+                DataTable tb = new DataTable();
+                using (SqlDataAdapter sqlAdapter = new SqlDataAdapter(cmd))
+                    sqlAdapter.Fill(tb);
 
-            return tb;
+                return tb;
+            }
         }
 
         protected object ExecuteAndGetObject(Query query)

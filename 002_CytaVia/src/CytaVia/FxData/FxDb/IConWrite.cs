@@ -12,7 +12,7 @@ namespace CytaVia.FxData.FxDb
         bool BeginTrans();
 
         /// <summary>
-        /// 提交事务
+        /// 提交事务；有语句失败时回滚
         /// </summary>
         /// <returns>操作是否成功</returns>
         bool EndTrans();

@@ -419,6 +419,8 @@ namespace CytaVia.FxData.FxDb
         #region 实现IDisposable接口
         void IDisposable.Dispose()
         {
+            m_Source.RowChanging -= new DataRowChangeEventHandler(DataRowChangeEventHandler);
+            m_Source.RowDeleting -= new DataRowChangeEventHandler(DataRowChangeEventHandler);
             if (m_Edit != null)
                 m_Edit.Dispose();
             if (m_Del != null)

@@ -56,7 +56,10 @@ namespace CytaVia.FxData.FxDb
         {
             if (m_Cmd != null)
             {
-                m_Cmd.Transaction.Commit();
+                if (m_errcount > 0)
+                    m_Cmd.Transaction.Rollback();
+                else
+                    m_Cmd.Transaction.Commit();
                 m_Cmd.Dispose();
                 m_Cmd = null;
             }
@@ -109,7 +112,11 @@ namespace CytaVia.FxData.FxDb
         public void Dispose()
         {
             if (m_Cmd != null)
+            {
+                if (m_Cmd.Transaction != null)
+                    m_Cmd.Transaction.Dispose();
                 m_Cmd.Dispose();
+            }
         }
 
         #endregion

@@ -32,7 +32,7 @@ namespace CytaVia.FxData.FxDb
                 throw new Exception("登陆名不能为空");
 
             StringBuilder constr = new StringBuilder(512);
-            if (Ps.Length == 0)
+            if (string.IsNullOrEmpty(Ps))
             {
                 constr.Append("Pooling=true;packet size=4096;user id=");
                 constr.Append(UserId);

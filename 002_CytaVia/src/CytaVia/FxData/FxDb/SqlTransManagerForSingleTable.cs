@@ -91,11 +91,11 @@ namespace CytaVia.FxData.FxDb
             string[] sqlArrUpdate = sm.GetUpdateSql();
             string[] sqlArrDelete = sm.GetDeleteSql();
 
-            //合并insert,update,delete sql
+            //合并delete,update,insert sql
             string[] sqlArr = new String[sqlArrInsert.Length + sqlArrUpdate.Length + sqlArrDelete.Length];
-            if (sqlArrInsert.Length > 0) sqlArrInsert.CopyTo(sqlArr, 0);
-            if (sqlArrUpdate.Length > 0) sqlArrUpdate.CopyTo(sqlArr, sqlArrInsert.Length);
-            if (sqlArrDelete.Length > 0) sqlArrDelete.CopyTo(sqlArr, sqlArrInsert.Length + sqlArrUpdate.Length);
+            if (sqlArrDelete.Length > 0) sqlArrDelete.CopyTo(sqlArr, 0);
+            if (sqlArrUpdate.Length > 0) sqlArrUpdate.CopyTo(sqlArr, sqlArrDelete.Length);
+            if (sqlArrInsert.Length > 0) sqlArrInsert.CopyTo(sqlArr, sqlArrDelete.Length + sqlArrUpdate.Length);
 
             return sqlArr;
         }
