@@ -21,14 +21,14 @@ namespace CytaVia.Data
         {
             object result = Activator.CreateInstance(type);
             PropertyInfo[] infos = result.GetType().GetProperties();
-            DataColumnCollection cloum = row.Table.Columns;
+            DataColumnCollection columns = row.Table.Columns;
             foreach (PropertyInfo info in infos)
             {
                 if (info.GetCustomAttributes(typeof(MapAttribute), true).Length > 0)
                 {
-                    if ((cloum[info.Name] == null) && mapContraint)
+                    if ((columns[info.Name] == null) && mapContraint)
                         throw new Exception(string.Format("The value of {0} is not set.", info.Name));
-                    if (cloum[info.Name] != null && !row.IsNull(info.Name))
+                    if (columns[info.Name] != null && !row.IsNull(info.Name))
                         info.SetValue(result, row[info.Name], null);
                 }
             }
