@@ -54,13 +54,12 @@ namespace CytaVia.FxData.FxDb
             }
         }
 
-        private void DataRowChangeEventHandler(object sender, DataRowChangeEventArgs e)
+        private void OnSourceRowChange(object sender, DataRowChangeEventArgs e)
         {
             if (e.Action == DataRowAction.Change)
             {
-                foreach (Object o in m_arEdit)
+                foreach (RLink l in m_arEdit)
                 {
-                    RLink l = o as RLink;
                     if (e.Row == l.SourceRow)
                         return;
                 }
@@ -72,9 +71,8 @@ namespace CytaVia.FxData.FxDb
             {
                 if (e.Row.RowState == DataRowState.Added)
                     return;
-                foreach (Object o in m_arEdit)
+                foreach (RLink l in m_arEdit)
                 {
-                    RLink l = o as RLink;
                     if (e.Row == l.SourceRow)
                     {                        
                         m_Del.ImportRow(l.BakRow);
@@ -90,9 +88,8 @@ namespace CytaVia.FxData.FxDb
             }
             else if (e.Action == DataRowAction.Rollback)
             {
-                foreach (Object o in m_arDel)
+                foreach (RLink l in m_arDel)
                 {
-                    RLink l = o as RLink;
                     if (e.Row == l.SourceRow)
                     {
                         m_arDel.Remove(l);
@@ -101,9 +98,8 @@ namespace CytaVia.FxData.FxDb
                     }
                 }
 
-                foreach (Object o in m_arEdit)
+                foreach (RLink l in m_arEdit)
                 {
-                    RLink l = o as RLink;
                     if (e.Row == l.SourceRow)
                     {
                         m_arEdit.Remove(l);
@@ -114,9 +110,8 @@ namespace CytaVia.FxData.FxDb
             }
             else if (e.Action == DataRowAction.Commit)
             {
-                foreach (Object o in m_arEdit)
+                foreach (RLink l in m_arEdit)
                 {
-                    RLink l = o as RLink;
                     if (l.SourceRow == e.Row)
                     {
                         m_Edit.Rows.Remove(l.BakRow);
@@ -125,9 +120,8 @@ namespace CytaVia.FxData.FxDb
                     }
                 }
 
-                foreach (Object o in m_arDel)
+                foreach (RLink l in m_arDel)
                 {
-                    RLink l = o as RLink;
                     if (l.SourceRow == e.Row)
                     {
                         m_Del.Rows.Remove(l.BakRow);
@@ -157,8 +151,8 @@ namespace CytaVia.FxData.FxDb
             m_arDel = new ArrayList();
             m_arEdit = new ArrayList();
 
-            tbSource.RowChanging += new DataRowChangeEventHandler(DataRowChangeEventHandler);
-            tbSource.RowDeleting += new DataRowChangeEventHandler(DataRowChangeEventHandler);
+            tbSource.RowChanging += new DataRowChangeEventHandler(OnSourceRowChange);
+            tbSource.RowDeleting += new DataRowChangeEventHandler(OnSourceRowChange);
         }
         #endregion
 
@@ -171,7 +165,7 @@ namespace CytaVia.FxData.FxDb
         private string[] ImpInsertSql(DataView dv)
         {
             string[] ss = new string[dv.Count];
-            UInt32 seqLogger = 0;   //序列号
+            UInt32 seq = 0;   //序列号
 
             DataColumnCollection cols = m_Template.Columns;
             //  Insert Into TableName (Field1,Field2….) Values (Value1,Value2,….)
@@ -184,7 +178,7 @@ namespace CytaVia.FxData.FxDb
                 builder.Append(m_tbName);
                 builder.Append(strFormat);
                 builder.Append(SqlScriptGenerator.GenerateInsertValues(drv.Row, cols));
-                ss[seqLogger++] = builder.ToString();
+                ss[seq++] = builder.ToString();
             }//end foreach
 
             return ss;
@@ -200,7 +194,7 @@ namespace CytaVia.FxData.FxDb
                 throw new Exception("处理的数据源的主键信息不能为空");
 
             string[] ss = new string[dv.Count];
-            UInt32 front = 0; //序列号
+            UInt32 seq = 0; //序列号
 
             DataColumnCollection cols = m_Template.Columns;
             //  update 表名 set 字段1=内容1,字段2=内容2      where  (field1=xx) and (field2=yy)
@@ -248,11 +242,11 @@ namespace CytaVia.FxData.FxDb
                     builder.Append(" and ");
                 }
                 builder.Remove(builder.Length - 5, 4);
-                ss[front++] = builder.ToString();
+                ss[seq++] = builder.ToString();
             }//end foreach
-            if (front != dv.Count)
+            if (seq != dv.Count)
             {
-                Array.Resize(ref ss, (int)front);
+                Array.Resize(ref ss, (int)seq);
             }
 
             return ss;
@@ -267,7 +261,7 @@ namespace CytaVia.FxData.FxDb
             if (!(m_Template.PrimaryKey.Length > 0))
                 throw new Exception("处理的数据源的主键信息不能为空");
             string[] ss = new string[dv.Count];
-            UInt32 number = 0;
+            UInt32 seq = 0;
             StringBuilder builder = new StringBuilder();
             DataColumn[] keys = m_Template.PrimaryKey;
 
@@ -285,7 +279,7 @@ namespace CytaVia.FxData.FxDb
                     builder.Append(" and ");
                 }
                 builder.Remove(builder.Length - 5, 4);
-                ss[number++] = builder.ToString();
+                ss[seq++] = builder.ToString();
             }
             return ss;
         }
@@ -303,8 +297,7 @@ namespace CytaVia.FxData.FxDb
 
                 if (dv.Count == 0)
                 {
-                    string[] sa  = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpInsertSql(dv);
@@ -330,8 +323,7 @@ namespace CytaVia.FxData.FxDb
                 }
                 if (dv.Count == 0)
                 {
-                    string[] sa = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpInsertSql(dv);
@@ -350,8 +342,7 @@ namespace CytaVia.FxData.FxDb
 
                 if (dv.Count == 0)
                 {
-                    string[] sa  = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpUpdateSql(dv);
@@ -370,8 +361,7 @@ namespace CytaVia.FxData.FxDb
                 dv.RowFilter = strfilter;
                 if (dv.Count <= 0)
                 {
-                    string[] sa = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpUpdateSql(dv);
@@ -387,8 +377,7 @@ namespace CytaVia.FxData.FxDb
             {
                 if (dv.Count == 0)
                 {
-                    string[] sa  = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpDeleteSql(dv);
@@ -407,8 +396,7 @@ namespace CytaVia.FxData.FxDb
 
                 if (dv.Count <= 0)
                 {
-                    string[] sa  = new string[0];
-                    return sa;
+                    return new string[0];
                 }
 
                 return ImpDeleteSql(dv);
@@ -419,8 +407,8 @@ namespace CytaVia.FxData.FxDb
         #region 实现IDisposable接口
         void IDisposable.Dispose()
         {
-            m_Source.RowChanging -= new DataRowChangeEventHandler(DataRowChangeEventHandler);
-            m_Source.RowDeleting -= new DataRowChangeEventHandler(DataRowChangeEventHandler);
+            m_Source.RowChanging -= new DataRowChangeEventHandler(OnSourceRowChange);
+            m_Source.RowDeleting -= new DataRowChangeEventHandler(OnSourceRowChange);
             if (m_Edit != null)
                 m_Edit.Dispose();
             if (m_Del != null)
