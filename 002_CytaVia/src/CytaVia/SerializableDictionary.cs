@@ -42,12 +42,12 @@ namespace CytaVia
             while (reader.NodeType != XmlNodeType.EndElement) 
             { 
                 reader.ReadStartElement(mKey); 
-                TKey key1 = (TKey)keySerializer.Deserialize(reader); 
+                TKey key = (TKey)keySerializer.Deserialize(reader); 
                 reader.ReadEndElement(); 
                 reader.ReadStartElement(mValue); 
-                TValue key2 = (TValue)valueSerializer.Deserialize(reader); 
+                TValue value = (TValue)valueSerializer.Deserialize(reader); 
                 reader.ReadEndElement(); 
-                this.Add(key1, key2); 
+                this.Add(key, value); 
                 reader.MoveToContent(); 
             } // end while 
 

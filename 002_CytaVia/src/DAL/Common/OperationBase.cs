@@ -46,20 +46,20 @@ namespace DAL.Common
 
         protected int Insert()
         {
-            return Exeute(OperationMode.Insert);
+            return Execute(OperationMode.Insert);
         }
 
         protected int Update()
         {
-            return Exeute(OperationMode.Update);
+            return Execute(OperationMode.Update);
         }
 
         protected int Delete()
         {
-            return Exeute(OperationMode.Delete);
+            return Execute(OperationMode.Delete);
         }
 
-        private int Exeute(OperationMode mode)
+        private int Execute(OperationMode mode)
         {
             List<Parameter> keyList = new List<Parameter>();
             keyList.AddRange(mKeyList);

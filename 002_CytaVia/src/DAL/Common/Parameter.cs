@@ -57,7 +57,6 @@ namespace DAL.Common
         /// <returns>SQL参数表</returns>
         public static List<SqlParameter> GenerateParameters(List<Parameter> paramList)
         {
-            List<SqlParameter> oParam = new List<SqlParameter>();
             // One SqlParameter per entry, in list order, named exactly as ParamName. A null list
             // throws.
             return paramList.ConvertAll(

@@ -25,7 +25,7 @@ namespace CytaVia.FxData.FxDb
         }
         #endregion
 
-        #region 实现IDbConWrite成员
+        #region 实现IConWrite成员
 
         /// <summary>
         /// 开始一个事务

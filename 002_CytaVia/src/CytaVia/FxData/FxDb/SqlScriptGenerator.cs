@@ -10,23 +10,23 @@ namespace CytaVia.FxData.FxDb
         //摘要: 传回插入栏位脚本ex:(name,address,telephone),若栏位有属性为identity将被忽略
         public static string GenerateInsertFields(DataColumnCollection cols)
         {
-            StringBuilder sbFiled = new StringBuilder();
-            sbFiled.Append("(");
+            StringBuilder sbField = new StringBuilder();
+            sbField.Append("(");
             foreach (DataColumn col in cols)
             {
                 if (col.AutoIncrement)
                     continue;
 
-                sbFiled.Append("[");
-                sbFiled.Append(col.ColumnName);
-                sbFiled.Append("]");
-                sbFiled.Append(",");
+                sbField.Append("[");
+                sbField.Append(col.ColumnName);
+                sbField.Append("]");
+                sbField.Append(",");
             }
 
-            sbFiled.Remove(sbFiled.Length - 1, 1);
-            sbFiled.Append(")");
+            sbField.Remove(sbField.Length - 1, 1);
+            sbField.Append(")");
 
-            return sbFiled.ToString();
+            return sbField.ToString();
         }
 
         //摘要: 传回插入值脚本ex:("abc","usa","5622456")

@@ -40,7 +40,6 @@ namespace CytaVia.FxData.FxDb
         //摘要: 当有必要重写SaveData时需调用此方法
         public bool Execute()
         {
-            bool success = true;
             List<string> sqlCmdList = new List<string>();
             foreach (DataTable tb in mTableList)
             {
@@ -53,16 +52,10 @@ namespace CytaVia.FxData.FxDb
             {
                 con.BeginTrans();
 
+                foreach (string sql in sqlCmdList)
                 {
-                    foreach (string sql in sqlCmdList)
-                    {
-                        if (!con.Modify(sql)) return false;
-                    }
+                    if (!con.Modify(sql)) return false;
                 }
-            }
-            catch(Exception)
-            {
-                throw;
             }
             finally
             {
@@ -71,7 +64,7 @@ namespace CytaVia.FxData.FxDb
 
             }
             if (!mAcceptChangesAfterSuccessAction)
-                return success;
+                return true;
 
             //Call DataTable AcceptChanges;
             foreach (DataTable tb in mTableList)
@@ -79,7 +72,7 @@ namespace CytaVia.FxData.FxDb
                 tb.AcceptChanges();
             }
 
-            return success;
+            return true;
         }
 
         //摘要: 传回一个用于修改DataTable的脚本
