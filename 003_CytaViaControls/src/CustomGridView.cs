@@ -13,7 +13,7 @@ namespace CytaVia.Controls
         readonly DataPopFormColumnSettingCollection mColumnSetting;
 
         /// <summary>
-        /// 正在设置colulmn setting.
+        /// 正在设置column setting.
         /// </summary>
         bool mIsPopulatingColumnSetting = false;
 
@@ -165,12 +165,12 @@ namespace CytaVia.Controls
             }
         }
 
-        public static bool GetColumnSetting(string mColumnSettingName, out DataPopFormColumnSettingCollection colSettings)
+        public static bool GetColumnSetting(string columnSettingName, out DataPopFormColumnSettingCollection colSettings)
         {
             try
             {
                 DataPopFormColumnSettingCollection.DeSerialize(customGridViewConfigFile,
-                    mColumnSettingName,
+                    columnSettingName,
                     out colSettings);
                 return true;
             }

@@ -197,8 +197,8 @@ namespace CytaVia.Controls {
         }
 
         //检查过滤的列是不是字符串
-        private bool IsFilterColumnString(DataTable mDataSource, string filterKeyName) {
-            DataColumn column = mDataSource.Columns[filterKeyName];
+        private bool IsFilterColumnString(DataTable dataSource, string filterKeyName) {
+            DataColumn column = dataSource.Columns[filterKeyName];
             // Only a column of type string counts as text.
             if (column.DataType.Equals(typeof(string)))
                 return true;

@@ -80,7 +80,7 @@ namespace CytaVia.Controls
             mSorted = false;            
         }
 
-        // combination of IBindindList and IList members
+        // combination of IBindingList and IList members
 
         private bool CheckReadOnly()
         {
